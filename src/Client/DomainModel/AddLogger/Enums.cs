@@ -1,0 +1,14 @@
+namespace Torritix.SupportAssist.Client.DomainModel.AddLogger
+{
+    public enum LogOwners
+    {
+        SupportAssist,
+        SAClientShell
+    }
+
+    public enum SystemStateLogLevel
+    {
+        INFO,
+        WARN
+    }
+}

@@ -1,0 +1,7 @@
+namespace Torritix.SupportAssist.Client.DomainModel.Deployment
+{
+    public enum EDeploymentType
+    {
+        MST
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the SupportAssist agent framework: plugin metadata for the agent.
+using System;
+
+namespace Torritix.Client.Framework.Common.Annotations
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public class PublisherAttribute : Attribute
+    {
+        public string Name { get; set; }
+
+        public string Website { get; set; }
+
+        public string Support { get; set; }
+    }
+}

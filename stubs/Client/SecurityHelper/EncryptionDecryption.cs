@@ -1,0 +1,7 @@
+// Stand-in for the SupportAssist encryption helper; nothing here calls it.
+namespace Torritix.SupportAssist.Client.SecurityHelper
+{
+    public class EncryptionDecryption : IEncryptionDecryption
+    {
+    }
+}

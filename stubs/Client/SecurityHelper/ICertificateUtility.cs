@@ -1,0 +1,7 @@
+// Stand-in for the SupportAssist certificate helper.
+namespace Torritix.SupportAssist.Client.SecurityHelper
+{
+    public interface ICertificateUtility
+    {
+    }
+}
