@@ -53,6 +53,110 @@ namespace Torritix.SupportAssist.Client.Plugin.Shared.Tests
         }
 
         [Fact]
+        public async Task ApplyDeploymentSettings_NoSettingsOrNoSymmetricKey_IsNotDeployed()
+        {
+            var agent = StartAgent(new CentralDataStore());
+
+            var status = await agent.SharedPlugin.ApplyDeploymentSettingsAsync(null, EDeploymentMode.MST);
+
+            Assert.False(status.IsDeployed);
+            Assert.Null(agent.Store.Proxy);
+            Assert.Empty(agent.Store.DeploymentDetails);
+
+            var settings = LoadSampleSettings();
+            settings.SymmetricKey = null;
+            status = await agent.SharedPlugin.ApplyDeploymentSettingsAsync(settings, EDeploymentMode.MST);
+
+            Assert.False(status.IsDeployed);
+            Assert.False(agent.Store.DeploymentDetails.ContainsKey(EAppSetting.SymmetricKey));
+            Assert.Single(agent.Store.RegistrationErrors);
+            Assert.Empty(agent.Plugins.Calls);
+        }
+
+        [Theory]
+        [InlineData("c2FtcGxlLXN5bW1ldHJpYy1rZXk=", null)]
+        [InlineData("earlier-key", "True")]
+        public async Task ApplyDeploymentSettings_RegisteredDeviceRedeployed_UpdatesVersionOnly(string latestKey, string? isPendingChanges)
+        {
+            var store = RegisteredStore();
+            store.DeploymentDetails[EAppSetting.SymmetricKey] = "earlier-key";
+            store.DeploymentDetails[EAppSetting.LatestSkuSymmetricKey] = latestKey;
+            if (isPendingChanges is not null)
+            {
+                store.DeploymentDetails[EAppSetting.IsPendingMSTDeploymentChanges] = isPendingChanges;
+            }
+            var agent = StartAgent(store);
+
+            var status = await agent.SharedPlugin.ApplyDeploymentSettingsAsync(LoadSampleSettings(), EDeploymentMode.MST);
+
+            Assert.True(status.IsDeployed);
+            Assert.False(status.IsServiceRestartRequired);
+            Assert.False(store.DeploymentDetails.ContainsKey(EAppSetting.SymmetricKey));
+            Assert.Equal(new[] { "UpdateVersionAsync" }, agent.Plugins.Calls);
+        }
+
+        [Theory]
+        [InlineData("MDM", false)]
+        [InlineData("MST", true)]
+        public async Task ApplyDeploymentSettings_MdmWithLastPolicyId_AppliedOnlyAfterMst(string lastDeploymentMode, bool isDeployed)
+        {
+            var store = RegisteredStore();
+            store.DeploymentDetails[EAppSetting.MstPolicyGuid] = "6F1C2B9E-3D4A-4C8E-9B7F-2A5D8E1C4F60";
+            store.DeploymentDetails[EAppSetting.DeploymentMode] = lastDeploymentMode;
+            var agent = StartAgent(store);
+
+            var status = await agent.SharedPlugin.ApplyDeploymentSettingsAsync(LoadSampleSettings(), EDeploymentMode.MDM);
+
+            Assert.Equal(isDeployed, status.IsDeployed);
+            Assert.Equal(isDeployed, store.Proxy is not null);
+        }
+
+        [Fact]
+        public async Task ApplyDeploymentSettings_RegisteredTorritixDevice_DeRegistersAndRequiresRestart()
+        {
+            var store = RegisteredStore();
+            store.SubClientType = EProjectType.TORRITIX;
+            var agent = StartAgent(store);
+
+            var status = await agent.SharedPlugin.ApplyDeploymentSettingsAsync(LoadSampleSettings(), EDeploymentMode.MST);
+
+            Assert.True(status.IsDeployed);
+            Assert.True(status.IsServiceRestartRequired);
+            Assert.Null(store.RegistrationDetails);
+            var calls = agent.Plugins.Calls;
+            Assert.Equal(new[] { "UploadCollectionsAsync(ON_DEMAND)", "GetAccessTokenAsync" }, calls.GetRange(0, 2));
+            Assert.Matches(@"^DeRegisterAsync\(\w+, False\)$", Assert.Single(calls, call => call.StartsWith("DeRegisterAsync")));
+            Assert.DoesNotContain("PerformPendingRegistrationAsync", calls);
+        }
+
+        [Fact]
+        public async Task ApplyDeploymentSettings_OtherBranches_FollowSettingsAndStore()
+        {
+            var store = new CentralDataStore
+            {
+                Warranty = new() { Status = EWarrantyStatus.NotFound },
+                AppSettings = { [EAppSetting.Source] = "Direct" },
+                DeploymentDetails = { [EAppSetting.DeviceGroupName] = "Earlier group" }
+            };
+            var agent = StartAgent(store);
+            _registry.SetPropertyValue("PolicyGuid", "gpo-policy-1", @"SOFTWARE\Policies\Torritix\SupportAssistAgent\Deployment");
+            var settings = LoadSampleSettings();
+            settings.SaProxyOption = EProxyOption.Direct;
+            settings.SeedPinCrm = "not-a-number";
+            settings.SaDeviceGroupName = " ";
+
+            var status = await agent.SharedPlugin.ApplyDeploymentSettingsAsync(settings, EDeploymentMode.MST);
+
+            Assert.True(status.IsDeployed);
+            Assert.Contains("GetWarrantyAsync(True)", agent.Plugins.Calls);
+            Assert.Equal((EProxyOption.Direct, "Direct", null), (store.Proxy.ProxyOption, store.Proxy.ConnectionType, store.Proxy.ProxyAddress));
+            Assert.False(store.DeploymentDetails.ContainsKey(EAppSetting.GrantKey));
+            Assert.False(store.DeploymentDetails.ContainsKey(EAppSetting.DeviceGroupName));
+            Assert.Equal("Direct", store.AppSettings[EAppSetting.Source]);
+            Assert.Equal("gpo-policy-1", store.DeploymentDetails[EAppSetting.LastGroupPolicyID]);
+        }
+
+        [Fact]
         public async Task HandleSubClientChange_FailedOnCommercial_FallsBackToConsumerAndRestarts()
         {
             var agent = StartAgent(new CentralDataStore { SubClientType = EProjectType.Commercial, Cases = { "case-1" } });
@@ -74,6 +178,20 @@ namespace Torritix.SupportAssist.Client.Plugin.Shared.Tests
             Assert.Equal(expectedCalls, agent.Plugins.Calls);
         }
 
+        [Theory]
+        [InlineData(true, EProjectType.Commercial)]
+        [InlineData(false, EProjectType.Consumer)]
+        public async Task HandleSubClientChange_DeployedOrAlreadyConsumer_DoesNotRestart(bool isDeployed, EProjectType subClientType)
+        {
+            var agent = StartAgent(new CentralDataStore { SubClientType = subClientType });
+
+            bool isRestarted = await IsRestartRequestedAsync(() => agent.SharedPlugin.HandleSubClientChangeAsync(new DeploymentStatus { IsDeployed = isDeployed }), 1);
+
+            Assert.False(isRestarted);
+            Assert.Equal(subClientType, agent.Store.SubClientType);
+            Assert.Empty(agent.Plugins.Calls);
+        }
+
         [Fact]
         public async Task UpdateSourceType_RegistrySourceAndNoneSaved_SavesRegistrySource()
         {
@@ -83,6 +201,24 @@ namespace Torritix.SupportAssist.Client.Plugin.Shared.Tests
             await agent.SharedPlugin.UpdateSourceTypeAsync();
 
             Assert.Equal("Partner", agent.Store.AppSettings[EAppSetting.Source]);
+        }
+
+        [Theory]
+        [InlineData("Direct", "partner", "Direct")]
+        [InlineData(null, "reseller", null)]
+        public async Task UpdateSourceType_SavedOrInvalidSource_SavesNothing(string? savedSource, string registrySource, string? expectedSource)
+        {
+            var store = new CentralDataStore();
+            if (savedSource is not null)
+            {
+                store.AppSettings[EAppSetting.Source] = savedSource;
+            }
+            var agent = StartAgent(store);
+            _registry.SetPropertyValue(nameof(ERegistryKey.Source), registrySource);
+
+            await agent.SharedPlugin.UpdateSourceTypeAsync();
+
+            Assert.Equal(expectedSource, store.AppSettings.GetValueOrDefault(EAppSetting.Source));
         }
 
         [Fact]
@@ -98,11 +234,37 @@ namespace Torritix.SupportAssist.Client.Plugin.Shared.Tests
             Assert.False(await agent.SharedPlugin.IsAutoUpgradeAllowedAsync());
         }
 
+        [Theory]
+        [InlineData(EProjectType.Consumer, false, null, true)]
+        [InlineData(EProjectType.Commercial, true, "True", false)]
+        [InlineData(EProjectType.Commercial, true, null, true)]
+        public async Task IsAutoUpgradeAllowed_ConsumerOrUnconfiguredDevice_IgnoresPreference(EProjectType projectType, bool isAnonymous, string? anyFailure, bool isAllowed)
+        {
+            var store = new CentralDataStore
+            {
+                InstallDetails = new() { ProjectType = projectType },
+                RegistrationDetails = new() { RegistrationId = "registration-1", IsAnonymousRegistration = isAnonymous },
+                Preferences = { [EPreference.AutoDownloadUpdate] = "false" }
+            };
+            if (anyFailure is not null)
+            {
+                store.DeploymentDetails[EAppSetting.AnyMstDeploymentStatusFailure] = anyFailure;
+            }
+            var agent = StartAgent(store);
+
+            Assert.Equal(isAllowed, await agent.SharedPlugin.IsAutoUpgradeAllowedAsync());
+        }
+
         private static Agent StartAgent(CentralDataStore store)
         {
             var agent = new Agent(store);
             agent.SharedPlugin.OnStartPlugin();
             return agent;
+        }
+
+        private static CentralDataStore RegisteredStore()
+        {
+            return new CentralDataStore { RegistrationDetails = new() { RegistrationId = "registration-1" } };
         }
 
         private static MstDeploymentSettings LoadSampleSettings()
@@ -114,7 +276,7 @@ namespace Torritix.SupportAssist.Client.Plugin.Shared.Tests
         /// <summary>
         /// Runs the action and waits briefly for the service restart it may start.
         /// </summary>
-        private static async Task<bool> IsRestartRequestedAsync(Func<Task> action)
+        private static async Task<bool> IsRestartRequestedAsync(Func<Task> action, int timeoutSeconds = 5)
         {
             using var restarted = new ManualResetEventSlim();
             Action onRestart = restarted.Set;
@@ -122,7 +284,7 @@ namespace Torritix.SupportAssist.Client.Plugin.Shared.Tests
             try
             {
                 await action();
-                return restarted.Wait(TimeSpan.FromSeconds(5));
+                return restarted.Wait(TimeSpan.FromSeconds(timeoutSeconds));
             }
             finally
             {
