@@ -18,6 +18,7 @@ namespace Torritix.SupportAssist.AgentHost
         public static readonly JsonSerializerOptions JsonOptions = new()
         {
             PropertyNameCaseInsensitive = true,
+            ReadCommentHandling = JsonCommentHandling.Skip,
             WriteIndented = true,
             Converters = { new JsonStringEnumConverter() }
         };

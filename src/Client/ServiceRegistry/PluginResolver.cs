@@ -11,7 +11,7 @@ namespace Torritix.SupportAssist.Client.ServiceRegistry
         /// </summary>
         public object? GetInternalPlugin(IAgent agent, Type pluginType)
         {
-            return agent?.InternalPlugins.FirstOrDefault(pluginType.IsInstanceOfType);
+            return agent.InternalPlugins.FirstOrDefault(pluginType.IsInstanceOfType);
         }
     }
 }
