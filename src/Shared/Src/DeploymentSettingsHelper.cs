@@ -467,8 +467,7 @@ namespace Torritix.SupportAssist.Client.Plugin.Shared
             string lastDeployment = CentralDataStore.GetDeploymentDetailsAsync(EAppSetting.DeploymentMode).GetAsyncResult();
 
             // Stop to apply same MDM policy twice, but proceed to apply same MST policy twice.
-            EDeploymentMode deploymentMode = EDeploymentMode.MDM;
-            Logger.Info($"Previous deployment mode : {lastDeployment} | Current deployment mode: {deploymentMode}");
+            Logger.Info($"Previous deployment mode : {lastDeployment} | Current deployment mode: {EDeploymentMode.MDM}");
 
             string lastAppliedPolicyId = CentralDataStore.GetDeploymentDetailsAsync(EAppSetting.MstPolicyGuid).GetAsyncResult();
             Logger.Info($"Existing MST policy ID : {lastAppliedPolicyId} | New MST policy ID : {policyId}");

@@ -237,7 +237,7 @@ namespace Torritix.SupportAssist.Client.Plugin.Shared
                 logger.Info($"Updating Source Type.");
                 string appSettingSourceValue = await CentralDataStore.GetAppSettingsValueAsync(EAppSetting.Source);
 
-                if (Enum.TryParse(appSettingSourceValue, true, out ESourceType appSetttingSourceType))
+                if (Enum.TryParse(appSettingSourceValue, true, out ESourceType appSettingSourceType))
                 {
                     logger.Info("Source value is already set to : " + appSettingSourceValue + ".");
                     return;
