@@ -152,13 +152,13 @@ namespace Torritix.SupportAssist.Client.Plugin.Shared
 
                 if (!SaveProxyDetails(settings))
                 {
-                    Logger.Error("Failed to save the prxy details");
+                    Logger.Error("Failed to save the proxy details");
                     LogInstallationState(InstallerConstants.UnabletoGetProxyInfo, SystemStateLogLevel.WARN);
                     ScheduleToUploadDebugLogOnDeploymentFailure();
                     return status;
                 }
 
-                Logger.Info("Prxy Details have been saved successfully.");
+                Logger.Info("Proxy Details have been saved successfully.");
                 Logger.Debug($"CanSkipRevocationCheck: {settings.SaCanSkipRevocationCheck}");
 
                 // Save the revocation check setting from mst file
@@ -362,7 +362,7 @@ namespace Torritix.SupportAssist.Client.Plugin.Shared
                     CentralDataStore.SaveProxyAsync(proxy).GetAsyncResult();
                 }
 
-                Logger.Info("Prxy Details has been saved successfully.");
+                Logger.Info("Proxy Details has been saved successfully.");
                 return true;
             }
             catch (Exception ex)

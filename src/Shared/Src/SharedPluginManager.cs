@@ -208,13 +208,13 @@ namespace Torritix.SupportAssist.Client.Plugin.Shared
             //Set Subclient type to Consumer
             if (!deploymentStatus.IsDeployed)
             {
-                logger.Error($"Deployment of MST/ADML-MX failed. Setting SubClientType : {EProjectType.Consumer} | {ERegistryKey.MstPresent} : {false}");
+                logger.Error($"Deployment of MST/ADMX failed. Setting SubClientType : {EProjectType.Consumer} | {ERegistryKey.MstPresent} : {false}");
                 _registryUtility.SetPropertyValue(Enum.GetName(typeof(ERegistryKey), ERegistryKey.MstPresent), false.ToString(), null);
                 shouldRestartService = await CentralDataStore.SaveSubClientTypeAsync(EProjectType.Consumer.ToString());
             }
             else
             {
-                logger.Info("Deployment of MST/ADML-MX successful");
+                logger.Info("Deployment of MST/ADMX successful");
             }
 
             if (shouldRestartService)
